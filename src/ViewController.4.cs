@@ -609,8 +609,8 @@ namespace EvernoteConverter
                                                 bool blRemove = false;
                                                 // When a newline follows the opening tag directly,
                                                 // the payload starts after that newline. blRemove
-                                                // then also drops the last two chars before
-                                                // "</data>".
+                                                // then also drops the line break before "</data>",
+                                                // whether it is "\r\n" or "\n".
                                                 if (iPos2 != -1 && ((iPos2 - iPos1) == iIncReference))
                                                 {
                                                     blRemove = true;
@@ -625,7 +625,7 @@ namespace EvernoteConverter
                                                 {
                                                     if (blRemove)
                                                     {
-                                                        strDataBuffer = strResource.Substring(iPos1, (iPos3 - iPos1) - 2);
+                                                        strDataBuffer = strResource.Substring(iPos1, (iPos3 - iPos1)).TrimEnd();
                                                     }
                                                     else
                                                     {

@@ -7,6 +7,36 @@ namespace EvernoteConverter
 	
 	public partial class ViewController : NSViewController
 	{
+		[Action("NextButtonClick:")]
+		partial void NextButtonClick(Foundation.NSObject sender);
+
+		[Action("PopupExportTypeClick:")]
+		partial void PopupExportTypeClick(Foundation.NSObject sender);
+
+		[Action("SettingsCheckClick:")]
+		partial void SettingsCheckClick(Foundation.NSObject sender);
+
+		[Action("StopButtonClick:")]
+		partial void StopButtonClick(Foundation.NSObject sender);
+
+		[Action("SuportBottonClick:")]
+		partial void SuportBottonClick(Foundation.NSObject sender);
+
+		[Action("Tab1AddFilesClick:")]
+		partial void Tab1AddFilesClick(Foundation.NSObject sender);
+
+		[Action("Tab1AddFolderClick:")]
+		partial void Tab1AddFolderClick(Foundation.NSObject sender);
+
+		[Action("Tab1RemoveAllClick:")]
+		partial void Tab1RemoveAllClick(Foundation.NSObject sender);
+
+		[Action("Tab1RemoveClick:")]
+		partial void Tab1RemoveClick(Foundation.NSObject sender);
+
+		[Action("Tab2StopButtonClick:")]
+		partial void Tab2StopButtonClick(Foundation.NSObject sender);
+
 		void ReleaseDesignerOutlets()
 		{
 			if (ActLic != null) {

@@ -12,6 +12,150 @@ namespace EvernoteConverter
     /// </summary>
     public partial class ViewController : NSViewController
     {
+        // Page 1 list: files as they are, folders with a "_D" suffix (see Tab1AddFolderClick).
+        public List<string> inputList = new List<string>();
+        // The ticked files that GetSelectedItems collects, their folder paths and their formats
+        // (1 enex, 2 html, 3 mht).
+        public List<string> inputListFin = new List<string>();
+        public List<string> inputListFinRoot = new List<string>();
+        public List<int> inputListType = new List<int>();
+        public List<string> inputOSTFilesList = new List<string>();
+        public List<string> inputOLMFilesRootList = new List<string>();
+        // The pages of the file being exported (ParseEnexFile fills it for an enex file).
+        public List<string> srcResourceFiles = new List<string>();
+        public Node nodeTree = new Node("Root", "Root", " ", 101, 0, 1, 0);
+
+        public Tab1DataSource Tab1DataSourceObj = new Tab1DataSource();
+        public Tab4DataSource Tab4DataSourceObj = new Tab4DataSource();
+
+        // Per exported file, at index iFileCount.
+        public List<int> TotNotesCountList = new List<int>();
+        public List<int> ToAttCountList = new List<int>();
+        public List<string> ExportedStatusList = new List<string>();
+        public List<string> FileConversionFlag = new List<string>();
+        public List<int> TotFilesCountList = new List<int>();
+        public List<int> TotContactCountList = new List<int>();
+        public List<int> TotCalendarCountList = new List<int>();
+        public List<int> TotOtherCountList = new List<int>();
+        public List<int> TotExportedCountList = new List<int>();
+        public List<int> TotXMLFilesInOLMCountList = new List<int>();
+        public List<int> TotFolderCountList = new List<int>();
+
+        public int iFileCount = 0;
+        public int iFileCountForDispaly = 0;
+        public int iTotFilesSelected = 0;
+        public int iTotFilesConverted = 0;
+        public int iTotFoldersCountInOST = 0;
+        public int iAttCountsG = 0;
+        public int iExportType = 0;
+        public int iFileParseFlag = 0;
+        public int iStopFlagKey = 0;
+        public int Tab2StopFlag = 0;
+        public bool StopFlag = false;
+        public bool AdvSetCheck1Flag = false;
+        public bool AdvSetCheck2Flag = false;
+        public bool AdvSetCheck3Flag = false;
+        public string AdvSetCheck3FlagText = "";
+        public double FileProgress = 0;
+        public double ProgressValue = 0;
+        public double IntermediateProgress = 0;
+
+        public string strProductType = "1";
+        public string strEmail = "";
+        public string strExpString = "";
+        public string strDestFilePath = "";
+        public string strDestFilePathTab3 = "";
+        public string strDestFilePathForDisplay = "";
+        public string Tab2StatusUpdateStr = "";
+        public string Tab4FilesCountStatusUpdateStr = "";
+        public string Tab4FileStatusUpdateStr = "";
+        public string Tab4EmailStatusUpdateStr = "";
+
+        String strConfigBasePath;
+        String CONFIGFILEPATH;
+        String CONFIGFILENAMEWITHPATH;
+
+        // Called when created from unmanaged code
+        public ViewController(IntPtr handle) : base(handle)
+        {
+        }
+
+        public override void ViewDidLoad()
+        {
+            base.ViewDidLoad();
+
+            try
+            {
+                strConfigBasePath = System.Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+                CONFIGFILEPATH = strConfigBasePath + "/" + Constants.PRODUCTNAMEDIR;
+                CONFIGFILENAMEWITHPATH = CONFIGFILEPATH + "/" + Constants.CONFIGFILE;
+
+                // The first start writes the demo config.
+                if (!File.Exists(CONFIGFILENAMEWITHPATH))
+                {
+                    CreateConfigFile(Constants.CONFIGFILE);
+                    AddEntryInToConfigFile("PType:1");
+                }
+
+                strProductType = ReadEntryFromConfigFile(Constants.CONFIGFILE, "PType:");
+                Constants.strProdTypeG = strProductType;
+                if (strProductType == "2")
+                {
+                    ActLic.Enabled = false;
+                    ActLic.Hidden = true;
+                    SetWindowTitle(Constants.STANDARD_PRODUCTNAME);
+                }
+                else
+                {
+                    ActLic.Enabled = true;
+                    ActLic.Hidden = false;
+                    SetWindowTitle(Constants.PRODUCTNAMEDEMO);
+                }
+
+                Tab1Table.DataSource = Tab1DataSourceObj;
+                Tab1Table.Delegate = new Tab1TableDelegate(Tab1DataSourceObj);
+                Tab2OutlineView.DataSource = new Tab2OutlineDataSource(nodeTree);
+                Tab2OutlineView.Delegate = new Tab2OutlineDelegate();
+                Tab4Table.DataSource = Tab4DataSourceObj;
+                Tab4Table.Delegate = new Tab4TableDelegate(Tab4DataSourceObj);
+            }
+            catch (Exception e)
+            {
+                string strCatch = String.Format("{0} exception caught", e);
+                Log.WriteErrorLog(" " + strCatch + " in VC.ViewDidLoad func");
+            }
+        }
+
+        public void SetWindowTitle(string strTitle)
+        {
+            View.Window.Title = strTitle;
+        }
+
+        public bool FindFileInInputList(string strFileName)
+        {
+            return inputList.Contains(strFileName);
+        }
+
+        /// <summary>
+        /// Scans the page 1 list into the page 2 tree off the main thread, then ends the busy
+        /// cursor and enables Next when a file was found.
+        /// </summary>
+        private void bkThreadTab1Next_DoWork(object sender, System.ComponentModel.DoWorkEventArgs eArgs)
+        {
+            int iRetCode = FillDataforTab2();
+            BeginInvokeOnMainThread(() =>
+            {
+                Tab2StopBusyCursor();
+                Tab2WaitCursor.Hidden = true;
+                Tab2UIStatusUpdatePostOLMScan();
+                RefreshTab2();
+                if (iRetCode == 0)
+                {
+                    NextButton.Enabled = true;
+                }
+            });
+        }
+
         /*******************************
          *  This function fills all the notes,files, folders in directory
          *  and notes,files inside the folders
@@ -652,25 +796,17 @@ namespace EvernoteConverter
             {
                 if (node.Name == "Root")
                 {
-                    if (node.State == (NSCellStateValue)NSCellState.Mixed)
-                        return;
-                    else if ((node.State == (NSCellStateValue)NSCellState.On) && (node.HasChildren == false))
+                    if ((node.State == (NSCellStateValue)NSCellState.On) && (node.HasChildren == false))
                         return;
                 }
                 else if (node.HasChildren)
                 {
-                    // A folder in the Mixed state is not descended from here.
-                    if (node.State == (NSCellStateValue)NSCellState.Mixed)
-                        return;
-                    else
+                    // A folder in the Mixed state is descended, so its ticked files are collected.
+                    if ((node.State == (NSCellStateValue)NSCellState.On) && (node.itemFlag == 2))
                     {
-                        if ((node.State == (NSCellStateValue)NSCellState.On) && (node.itemFlag == 2))
-                        {
-                            inputListFin.Add(node.FullName);
-                            inputListFinRoot.Add(node.RootName);
-                            inputListType.Add(node.FileIndex);
-                        }
-
+                        inputListFin.Add(node.FullName);
+                        inputListFinRoot.Add(node.RootName);
+                        inputListType.Add(node.FileIndex);
                     }
                 }
                 else

@@ -1,0 +1,10 @@
+using AppKit;
+using Foundation;
+
+namespace EvernoteConverter
+{
+    [Register("AppDelegate")]
+    public class AppDelegate : NSApplicationDelegate
+    {
+    }
+}
