@@ -170,9 +170,13 @@ namespace AppKit
         public NSTableViewDataSource DataSource { get; set; }
         public NSTableViewDelegate Delegate { get; set; }
         public NSIndexSet SelectedRows { get; set; } = new NSIndexSet(new int[0]);
-        public int ReloadCount { get; private set; }
 
-        public void ReloadData() { ReloadCount++; }
+        /// <summary>Rows past the end are no longer selected, as in AppKit.</summary>
+        public void ReloadData()
+        {
+            nint count = DataSource?.GetRowCount(this) ?? 0;
+            SelectedRows = new NSIndexSet(System.Linq.Enumerable.Where(System.Linq.Enumerable.Select(SelectedRows, r => (int)r), r => r < count));
+        }
         public void ScrollRowToVisible(nint row) { }
     }
 

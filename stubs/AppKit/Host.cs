@@ -23,6 +23,9 @@ namespace AppKit
         /// <summary>How long `wait` runs posted work before it gives up.</summary>
         public static TimeSpan WaitTimeout { get; set; } = TimeSpan.FromMinutes(5);
 
+        /// <summary>The controllers whose windows are open, the front one last.</summary>
+        public static IReadOnlyList<NSViewController> Windows => windows;
+
         /// <summary>The controller whose window is in front.</summary>
         public static NSViewController FrontController => windows.LastOrDefault();
 
