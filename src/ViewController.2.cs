@@ -540,6 +540,7 @@ namespace EvernoteConverter
                                                 mywriter2.Flush();
                                                 HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                                 loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                                loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                                 // The HTML is loaded into an Aspose.Words document
                                                 // and saved as RTF because the message body is set
                                                 // through BodyRtf below.
@@ -837,6 +838,7 @@ namespace EvernoteConverter
                                                 mywriter2.Flush();
                                                 HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                                 loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                                loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                                 Document doc2 = new Document(stream2, loadOptions2);
                                                 doc2.Save(OutFileNameExt, SaveFormat.Rtf);
                                                 if ((File.Exists(OutFileNameExt)))
@@ -1100,6 +1102,7 @@ namespace EvernoteConverter
                                                 mywriter2.Flush();
                                                 HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                                 loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                                loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                                 Document doc2 = new Document(stream2, loadOptions2);
                                                 doc2.Save(OutFileNameExt, SaveFormat.Rtf);
                                                 if ((File.Exists(OutFileNameExt)))
@@ -1368,6 +1371,7 @@ namespace EvernoteConverter
                                                 mywriter2.Flush();
                                                 HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                                 loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                                loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                                 Document doc2 = new Document(stream2, loadOptions2);
                                                 if (strProductType == "1") {
                                                     InsertWatermarkText(doc2, "www.talsatix.example");
@@ -1503,15 +1507,15 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "pdf";
+                                                            pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "pdf";
                                                             Int32 count1 = 1;
                                                             while ((File.Exists(pdfFileName)))
                                                             {
-                                                                // Collision names drop five characters, the dot
+                                                                // Collision names drop the extension, the dot
                                                                 // included, then add _N.pdf: sub/n.html gives
                                                                 // sub/n.pdf, then sub/n_1.pdf, sub/n_2.pdf and so
                                                                 // on.
-                                                                pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.Length - 5) + "_" + count1.ToString() + ".pdf";
+                                                                pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.')) + "_" + count1.ToString() + ".pdf";
                                                                 count1++;
                                                             }
 
@@ -1519,11 +1523,11 @@ namespace EvernoteConverter
                                                         else
                                                         {
                                                             fileNameReal = localFileName;
-                                                            pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "pdf";
+                                                            pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "pdf";
                                                             Int32 count1 = 1;
                                                             while ((File.Exists(pdfFileName)))
                                                             {
-                                                                pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.Length - 5) + "_" + count1.ToString() + ".pdf";
+                                                                pdfFileName = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.')) + "_" + count1.ToString() + ".pdf";
                                                                 count1++;
                                                             }
                                                         }
@@ -1546,12 +1550,12 @@ namespace EvernoteConverter
                                                 // Without the extract options, the PDF goes beside
                                                 // its source: /d/a/Notes/n.html gives n.pdf, then
                                                 // n_1.pdf on a collision.
-                                                pdfFileName = file2.Substring(0, file2.Length - 4);
+                                                pdfFileName = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 pdfFileName += "pdf";
                                                 Int32 count = 1;
                                                 while ((File.Exists(pdfFileName)))
                                                 {
-                                                    pdfFileName = file2.Substring(0, file2.Length - 5) + "_" + count + ".pdf";
+                                                    pdfFileName = file2.Substring(0, file2.LastIndexOf('.')) + "_" + count + ".pdf";
                                                     count++;
                                                 }
                                             }
@@ -1629,6 +1633,7 @@ namespace EvernoteConverter
                                                         mywriter2.Flush();
                                                         HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                                         loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                                        loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                                         Document doc2 = new Document(stream2, loadOptions2);
                                                         if (strProductType == "1") {
                                                             InsertWatermarkText(doc2, "www.talsatix.example");
@@ -1785,23 +1790,23 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "doc";
+                                                            filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "doc";
                                                             Int32 count = 1;
                                                             while ((File.Exists(filePathLocMht)))
                                                             {
                                                                 // sub/n.html gives sub/n.doc, then sub/n_1.doc,
                                                                 // sub/n_2.doc and so on.
-                                                                filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.Length - 5) + "_" + count + ".doc";
+                                                                filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.')) + "_" + count + ".doc";
                                                                 count++;
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "doc";
+                                                            filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "doc";
                                                             Int32 count = 1;
                                                             while ((File.Exists(filePathLocMht)))
                                                             {
-                                                                filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.Length - 5) + "_" + count + ".doc";
+                                                                filePathLocMht = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.')) + "_" + count + ".doc";
                                                                 count++;
                                                             }
                                                         }
@@ -1816,12 +1821,12 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                filePathLocMht = file2.Substring(0, file2.Length - 4);
+                                                filePathLocMht = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 filePathLocMht += "doc";
                                                 Int32 count1 = 1;
                                                 while ((File.Exists(filePathLocMht)))
                                                 {
-                                                    filePathLocMht = file2.Substring(0, file2.Length - 5) + "_" + count1 + ".doc";
+                                                    filePathLocMht = file2.Substring(0, file2.LastIndexOf('.')) + "_" + count1 + ".doc";
                                                     count1++;
                                                 }
                                                 Int32 ind11 = -1;
@@ -1964,21 +1969,21 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "docx";
+                                                            filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "docx";
                                                             Int32 count = 1;
                                                             while ((File.Exists(filePathLocAnother)))
                                                             {
-                                                                filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.Length - 5) + "_" + count + ".docx";
+                                                                filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.')) + "_" + count + ".docx";
                                                                 count++;
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "docx";
+                                                            filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "docx";
                                                             Int32 count = 1;
                                                             while ((File.Exists(filePathLocAnother)))
                                                             {
-                                                                filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.Length - 5) + "_" + count + ".docx";
+                                                                filePathLocAnother = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.')) + "_" + count + ".docx";
                                                                 count++;
                                                             }
                                                         }
@@ -1993,12 +1998,12 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                filePathLocAnother = file2.Substring(0, file2.Length - 4);
+                                                filePathLocAnother = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 filePathLocAnother += "docx";
                                                 Int32 count1 = 1;
                                                 while ((File.Exists(filePathLocAnother)))
                                                 {
-                                                    filePathLocAnother = file2.Substring(0, file2.Length - 5) + "_" + count1 + ".docx";
+                                                    filePathLocAnother = file2.Substring(0, file2.LastIndexOf('.')) + "_" + count1 + ".docx";
                                                     count1++;
                                                 }
                                                 Int32 lastSlashIndex = file2.LastIndexOf("/");
@@ -2131,11 +2136,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "txt";
+                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "txt";
                                                         }
                                                         else
                                                         {
-                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "txt";
+                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "txt";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -2150,7 +2155,7 @@ namespace EvernoteConverter
                                             {
                                                 // Beside the source: /d/a/Notes/n.html gives
                                                 // /d/a/Notes/n.txt.
-                                                fileNamemyV3 = file2.Substring(0, file2.Length - 4);
+                                                fileNamemyV3 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNamemyV3 += "txt";
                                             }
                                             Byte[] myV2 = File.ReadAllBytes(file2);
@@ -2162,6 +2167,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -2272,11 +2278,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "rtf";
+                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "rtf";
                                                         }
                                                         else
                                                         {
-                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "rtf";
+                                                            fileNamemyV3 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "rtf";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -2289,7 +2295,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNamemyV3 = file2.Substring(0, file2.Length - 4);
+                                                fileNamemyV3 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNamemyV3 += "rtf";
                                             }
                                             Byte[] myV2 = File.ReadAllBytes(file2);
@@ -2301,6 +2307,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -2415,11 +2422,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "xps";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "xps";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "xps";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "xps";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -2432,7 +2439,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "xps";
                                             }
 
@@ -2445,6 +2452,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -2558,11 +2566,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "oxps";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "oxps";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "oxps";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "oxps";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -2575,7 +2583,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "oxps";
                                             }
 
@@ -2588,6 +2596,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -2701,11 +2710,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "emf";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "emf";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "emf";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "emf";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -2718,7 +2727,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "emf";
                                             }
 
@@ -2731,6 +2740,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -2844,11 +2854,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "epub";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "epub";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "epub";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "epub";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -2861,7 +2871,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "epub";
                                             }
 
@@ -2874,6 +2884,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -2988,11 +2999,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "jpg";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "jpg";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "jpg";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "jpg";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -3005,7 +3016,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "jpg";
                                             }
 
@@ -3018,6 +3029,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -3130,11 +3142,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "gif";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "gif";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "gif";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "gif";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -3147,7 +3159,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "gif";
                                             }
 
@@ -3160,6 +3172,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -3272,11 +3285,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "bmp";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "bmp";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "bmp";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "bmp";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -3289,7 +3302,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "bmp";
                                             }
 
@@ -3302,6 +3315,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -3414,11 +3428,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "png";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "png";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "png";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "png";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -3431,7 +3445,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "png";
                                             }
 
@@ -3444,6 +3458,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
@@ -3556,11 +3571,11 @@ namespace EvernoteConverter
                                                             {
                                                                 Directory.CreateDirectory(newDirLoc);
                                                             }
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "tiff";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "tiff";
                                                         }
                                                         else
                                                         {
-                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.Length - 4) + "tiff";
+                                                            fileNameReal2 = testVal + "/" + localFileName.Substring(0, localFileName.LastIndexOf('.') + 1) + "tiff";
                                                         }
                                                     }
                                                     catch (Exception eErr)
@@ -3573,7 +3588,7 @@ namespace EvernoteConverter
                                             }
                                             if (!(AdvSetCheck1Flag && (AdvSetCheck2Flag || AdvSetCheck3Flag)))
                                             {
-                                                fileNameReal2 = file2.Substring(0, file2.Length - 4);
+                                                fileNameReal2 = file2.Substring(0, file2.LastIndexOf('.') + 1);
                                                 fileNameReal2 += "tiff";
                                             }
 
@@ -3586,6 +3601,7 @@ namespace EvernoteConverter
                                             mywriter2.Flush();
                                             HtmlLoadOptions loadOptions2 = new HtmlLoadOptions();
                                             loadOptions2.ResourceLoadingCallback = new HTMLCallBack();
+                                            loadOptions2.BaseUri = file2.Substring(0, file2.LastIndexOf("/") + 1);
                                             Document doc2 = new Document(stream2, loadOptions2);
                                             if (strProductType == "1") {
                                                 InsertWatermarkText(doc2, "www.talsatix.example");
