@@ -203,9 +203,9 @@ namespace Aspose.Words
                 && !text.StartsWith("<", StringComparison.Ordinal);
         }
 
-        /// <summary>Parses the HTML and loads each image: the resource callback is asked first, then
-        /// the image comes from the MIME parts, a data URI, or the file its address names, resolved
-        /// against baseUri.</summary>
+        /// <summary>Parses the HTML and loads each image: the resource callback is asked first (an
+        /// image it skips is left out), then the image comes from the MIME parts, a data URI, or the
+        /// file its address names, resolved against baseUri. Nothing is fetched from the web.</summary>
         void LoadHtml(string html, LoadOptions options, string baseUri, Dictionary<string, byte[]> parts)
         {
             Html = new HtmlDocument();
@@ -238,11 +238,9 @@ namespace Aspose.Words
                         bytes = File.ReadAllBytes(uri.LocalPath);
                     }
                 }
+                // An image that cannot be had stays a link to its address.
                 if (bytes == null || ImageTools.Extension(bytes) == null)
-                {
-                    img.Remove();
                     continue;
-                }
                 string key = AddImage(bytes);
                 img.SetAttributeValue("src", key);
             }
