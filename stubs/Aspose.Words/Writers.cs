@@ -315,22 +315,29 @@ namespace Aspose.Words
             {
                 string page = Path.Combine(folder, "page.html");
                 File.WriteAllText(page, RenderHtml(doc), Encoding.UTF8);
-                var start = new ProcessStartInfo(tool) { RedirectStandardError = true, RedirectStandardOutput = true };
-                foreach (string argument in new[] { "-q", "--enable-local-file-access" }.Concat(options).Concat(new[] { page, fileName }))
-                    start.ArgumentList.Add(argument);
-                using (Process process = Process.Start(start))
-                {
-                    process.StandardOutput.ReadToEndAsync();
-                    string errors = process.StandardError.ReadToEnd();
-                    if (!process.WaitForExit(120000))
-                        process.Kill();
-                    if (!File.Exists(fileName))
-                        throw new IOException(tool + " wrote no " + fileName + ": " + errors);
-                }
+                RunTool(tool, new[] { "-q", "--enable-local-file-access" }.Concat(options).Concat(new[] { page }), fileName);
             }
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>Runs wkhtmltopdf or wkhtmltoimage with these arguments and the output file;
+        /// throws when it writes no output.</summary>
+        internal static void RunTool(string tool, IEnumerable<string> arguments, string output)
+        {
+            var start = new ProcessStartInfo(tool) { RedirectStandardError = true, RedirectStandardOutput = true };
+            foreach (string argument in arguments.Concat(new[] { output }))
+                start.ArgumentList.Add(argument);
+            using (Process process = Process.Start(start))
+            {
+                process.StandardOutput.ReadToEndAsync();
+                string errors = process.StandardError.ReadToEnd();
+                if (!process.WaitForExit(120000))
+                    process.Kill();
+                if (!File.Exists(output) || new FileInfo(output).Length == 0)
+                    throw new IOException(tool + " wrote no " + output + ": " + errors);
             }
         }
 

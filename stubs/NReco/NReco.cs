@@ -2,7 +2,7 @@
 // program calls. It runs wkhtmltopdf from PdfToolPath, as NReco does with its tool path; an MHTML
 // file is first turned into the HTML page it holds (through the Aspose.Words stand-in).
 using System;
-using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
 
 namespace NReco.PdfGenerator
@@ -24,8 +24,8 @@ namespace NReco.PdfGenerator
         {
             // wkhtmltopdf reads no MHTML: such a file is handed on as the HTML page it holds.
             string page = null;
-            if (File.ReadAllText(htmlFilePath).IndexOf("MIME-Version:", StringComparison.OrdinalIgnoreCase) >= 0
-                && !File.ReadAllText(htmlFilePath).TrimStart().StartsWith("<", StringComparison.Ordinal))
+            string content = File.ReadAllText(htmlFilePath);
+            if (content.IndexOf("MIME-Version:", StringComparison.OrdinalIgnoreCase) >= 0 && !content.TrimStart().StartsWith("<", StringComparison.Ordinal))
             {
                 page = Path.Combine(Path.GetTempPath(), "nreco-" + Guid.NewGuid().ToString("N") + ".html");
                 File.WriteAllText(page, Aspose.Words.Writers.RenderHtml(new Aspose.Words.Document(htmlFilePath)));
@@ -44,21 +44,10 @@ namespace NReco.PdfGenerator
 
         void Run(string htmlFilePath, string outputPdfFilePath)
         {
-            var start = new ProcessStartInfo(Path.Combine(PdfToolPath ?? "", WkHtmlToPdfExeName)) { RedirectStandardError = true, RedirectStandardOutput = true };
-            start.ArgumentList.Add("-q");
-            foreach (string argument in (CustomWkHtmlPageArgs ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries))
-                start.ArgumentList.Add(argument);
-            start.ArgumentList.Add(htmlFilePath);
-            start.ArgumentList.Add(outputPdfFilePath);
-            using (Process process = Process.Start(start))
-            {
-                process.StandardOutput.ReadToEndAsync();
-                string errors = process.StandardError.ReadToEnd();
-                if (!process.WaitForExit(120000))
-                    process.Kill();
-                if (!File.Exists(outputPdfFilePath) || new FileInfo(outputPdfFilePath).Length == 0)
-                    throw new Exception("wkhtmltopdf exited with code " + process.ExitCode + ": " + errors);
-            }
+            var arguments = new List<string> { "-q" };
+            arguments.AddRange((CustomWkHtmlPageArgs ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            arguments.Add(htmlFilePath);
+            Aspose.Words.Writers.RunTool(Path.Combine(PdfToolPath ?? "", WkHtmlToPdfExeName), arguments, outputPdfFilePath);
         }
     }
 }
