@@ -19,13 +19,11 @@ namespace AppKit
         NSColor(string name) { Name = name; }
         public string Name { get; }
         public static readonly NSColor White = new NSColor("white");
-        public static readonly NSColor Black = new NSColor("black");
     }
 
     public class NSImage : NSObject
     {
-        public string Name { get; private set; }
-        public static NSImage ImageNamed(NSImageName name) => new NSImage { Name = name.ToString() };
+        public static NSImage ImageNamed(NSImageName name) => new NSImage();
     }
 
     public class NSView : NSObject
@@ -59,12 +57,9 @@ namespace AppKit
         }
         public NSObject Target { get; set; }
         public string Action { get; set; }
-        public event EventHandler Activated;
 
         internal string SegueIdentifier { get; set; }
         internal string SegueDestination { get; set; }
-
-        internal void RaiseActivated() => Activated?.Invoke(this, EventArgs.Empty);
     }
 
     public class NSButton : NSControl
@@ -96,13 +91,6 @@ namespace AppKit
     {
         public List<NSMenuItem> Items { get; } = new List<NSMenuItem>();
         public NSMenuItem SelectedItem { get; set; }
-        public string TitleOfSelectedItem => SelectedItem?.Title;
-        public override string StringValue { get => SelectedItem?.Title ?? ""; set => SelectItem(value); }
-
-        public void SelectItem(string title)
-        {
-            SelectedItem = Items.Find(i => i.Title == title) ?? SelectedItem;
-        }
     }
 
     public class NSPopUpButtonCell : NSObject
@@ -126,7 +114,6 @@ namespace AppKit
     {
         public string Label { get; set; } = "";
         public NSView View { get; set; } = new NSView();
-        public NSTabView TabView { get; internal set; }
     }
 
     public class NSTabView : NSView
@@ -140,7 +127,6 @@ namespace AppKit
 
         public void Add(NSTabViewItem item)
         {
-            item.TabView = this;
             item.View.Superview = this;
             Items.Add(item);
             if (Selected == null)
@@ -196,13 +182,11 @@ namespace AppKit
 
     public class NSOutlineView : NSTableView
     {
-        readonly HashSet<NSObject> expanded = new HashSet<NSObject>();
-
         public new NSOutlineViewDataSource DataSource { get; set; }
         public new NSOutlineViewDelegate Delegate { get; set; }
 
-        public void ExpandItem(NSObject item, bool expandChildren) { if (item != null) expanded.Add(item); }
-        public bool IsItemExpanded(NSObject item) => expanded.Contains(item);
+        /// <summary>Nothing to do: the terminal lists every row (see Rows).</summary>
+        public void ExpandItem(NSObject item, bool expandChildren) { }
 
         /// <summary>Every item of the tree in display order, each with its depth: the terminal has
         /// no disclosure triangles, so all of it is listed.</summary>
@@ -232,7 +216,6 @@ namespace AppKit
         readonly Dictionary<NSWindowButton, NSButton> buttons = new Dictionary<NSWindowButton, NSButton>();
 
         public string Title { get; set; } = "";
-        public NSViewController ContentViewController { get; internal set; }
 
         public NSButton StandardWindowButton(NSWindowButton kind)
         {
@@ -267,13 +250,8 @@ namespace AppKit
 
         public virtual void ViewDidLoad() { }
         public virtual void ViewWillAppear() { }
-        public virtual void ViewDidAppear() { }
         public virtual void ViewWillDisappear() { }
         public virtual void PrepareForSegue(NSStoryboardSegue segue, NSObject sender) { }
-
-        public void PerformSegue(string identifier, NSObject sender) => NSApplication.PerformSegue(this, identifier, sender);
-
-        public void PresentViewControllerAsSheet(NSViewController controller) => NSApplication.Present(this, controller);
 
         public void DismissViewController(NSViewController controller) => NSApplication.Dismiss(controller);
     }

@@ -11,7 +11,6 @@ namespace Foundation
     [AttributeUsage(AttributeTargets.Class)]
     public class RegisterAttribute : Attribute
     {
-        public RegisterAttribute() { }
         public RegisterAttribute(string name) { Name = name; }
         public string Name { get; }
     }
@@ -19,23 +18,12 @@ namespace Foundation
     [AttributeUsage(AttributeTargets.Property)]
     public class OutletAttribute : Attribute
     {
-        public OutletAttribute() { }
-        public OutletAttribute(string name) { }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class ActionAttribute : Attribute
     {
-        public ActionAttribute() { }
         public ActionAttribute(string selector) { Selector = selector; }
-        public string Selector { get; }
-    }
-
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
-    public class ExportAttribute : Attribute
-    {
-        public ExportAttribute() { }
-        public ExportAttribute(string selector) { Selector = selector; }
         public string Selector { get; }
     }
 
@@ -54,26 +42,17 @@ namespace Foundation
         public virtual void Dispose() { }
     }
 
-    public class NSString : NSObject
-    {
-        public NSString(string value) { Value = value; }
-        public string Value { get; }
-        public override string ToString() => Value;
-    }
-
     public class NSNumber : NSObject
     {
         public NSNumber(long value) { Value = value; }
         public long Value { get; }
         public int Int32Value => (int)Value;
-        public override string ToString() => Value.ToString();
     }
 
     public class NSUrl : NSObject
     {
         public NSUrl(string path) { Path = path; }
         public string Path { get; }
-        public static NSUrl FromFilename(string path) => new NSUrl(path);
     }
 
     public class NSNotification : NSObject { }

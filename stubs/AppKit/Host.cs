@@ -55,6 +55,7 @@ namespace AppKit
             foreach (NSApplicationDelegate d in delegates)
                 d.DidFinishLaunching(new NSNotification());
             Show(storyboard.Instantiate(storyboard.InitialControllerId), null);
+            Print("Commands: show, click NAME, type NAME TEXT, pick NAME TITLE, select NAME ROWS, toggle NAME ROW, wait NAME, quit");
 
             while (true)
             {
@@ -94,26 +95,16 @@ namespace AppKit
         static void Show(NSViewController controller, NSViewController presenter)
         {
             controller.PresentingViewController = presenter;
-            controller.View.OwnWindow = new NSWindow { ContentViewController = controller };
+            controller.View.OwnWindow = new NSWindow();
             windows.Add(controller);
             controller.ViewDidLoad();
             controller.ViewWillAppear();
-            controller.ViewDidAppear();
         }
-
-        internal static void Present(NSViewController presenter, NSViewController controller) => Show(controller, presenter);
 
         internal static void Dismiss(NSViewController controller)
         {
             controller.ViewWillDisappear();
             windows.Remove(controller);
-        }
-
-        internal static void PerformSegue(NSViewController source, string identifier, NSObject sender)
-        {
-            NSControl control = AllControls(source.View).FirstOrDefault(c => c.SegueIdentifier == identifier)
-                ?? throw new InvalidOperationException("No segue " + identifier);
-            Segue(source, control);
         }
 
         static void Segue(NSViewController source, NSControl control)
@@ -226,15 +217,13 @@ namespace AppKit
 
         static void SendAction(NSControl control)
         {
-            control.RaiseActivated();
             if (control.Action == null || control.Target == null)
                 return;
             for (Type type = control.Target.GetType(); type != null; type = type.BaseType)
             {
                 foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (method.GetCustomAttribute<ActionAttribute>()?.Selector == control.Action
-                        || method.GetCustomAttribute<ExportAttribute>()?.Selector == control.Action)
+                    if (method.GetCustomAttribute<ActionAttribute>()?.Selector == control.Action)
                     {
                         method.Invoke(control.Target, new object[] { control });
                         return;

@@ -30,7 +30,7 @@ namespace Aspose.Email
             Data = data;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
         internal byte[] Data { get; }
     }
 
@@ -44,8 +44,8 @@ namespace Aspose.Email
             DisplayName = parsed.DisplayName;
         }
 
-        public string Address { get; }
-        public string DisplayName { get; }
+        internal string Address { get; }
+        internal string DisplayName { get; }
 
         public static implicit operator MailAddress(string address) => new MailAddress(address);
 
@@ -57,10 +57,10 @@ namespace Aspose.Email
         public DateTime Date { get; set; } = DateTime.Now;
         public string Subject { get; set; } = "";
         public MailAddress From { get; set; }
-        public string Body { get; set; } = "";
-        public string HtmlBody { get; set; }
+        internal string Body { get; set; } = "";
+        internal string HtmlBody { get; set; }
         internal string BodyRtf { get; set; }
-        public List<Attachment> Attachments { get; } = new List<Attachment>();
+        internal List<Attachment> Attachments { get; } = new List<Attachment>();
 
         /// <summary>Reads an MSG (MsgReader), an EML or MHT (MimeKit) or an HTML file.</summary>
         public static MailMessage Load(string fileName)
@@ -128,12 +128,12 @@ namespace Aspose.Email.Mapi
         static MapiMessage() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
         public string Subject { get; set; } = "";
-        public string Body { get; set; } = "";
-        public string BodyHtml { get; set; }
-        public string SenderEmailAddress { get; set; } = "";
-        public string SenderName { get; set; } = "";
-        public DateTime? ClientSubmitTime { get; set; }
-        public MapiMessageFlags Flags { get; private set; } = MapiMessageFlags.MSGFLAG_UNSENT;
+        internal string Body { get; set; } = "";
+        internal string BodyHtml { get; set; }
+        internal string SenderEmailAddress { get; set; } = "";
+        internal string SenderName { get; set; } = "";
+        internal DateTime? ClientSubmitTime { get; set; }
+        internal MapiMessageFlags Flags { get; private set; } = MapiMessageFlags.MSGFLAG_UNSENT;
         internal List<Attachment> Attachments { get; } = new List<Attachment>();
 
         /// <summary>The RTF body; setting it sets the plain text body from it too.</summary>

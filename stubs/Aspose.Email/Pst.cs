@@ -69,7 +69,7 @@ namespace Aspose.Email.Storage.Pst
         /// <summary>The folder's path in the store, "" for the root, else ending in "/".</summary>
         internal string Path { get; }
 
-        public string DisplayName => Path.TrimEnd('/').Split('/').Last();
+        internal string DisplayName => Path.TrimEnd('/').Split('/').Last();
 
         public FolderInfo GetSubFolder(string name, bool ignoreCase) =>
             subFolders.FirstOrDefault(f => string.Equals(f.DisplayName, name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));

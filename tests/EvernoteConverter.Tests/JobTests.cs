@@ -168,7 +168,7 @@ namespace EvernoteConverter.Tests
         public void StopDuringAnExportAsksAndStopsIt()
         {
             string big = Path.Combine(app.Home, "Big.html");
-            File.WriteAllText(big, "<html><body>" + new string('x', 200_000_000) + "</body></html>");
+            File.WriteAllText(big, "<html><body>" + new string('x', 30_000_000) + "</body></html>");
 
             string shown = app.Run(App.Scan(big, App.Data("Page.html")).Concat(new[]
             {
