@@ -269,6 +269,7 @@ namespace EvernoteConverter
                         ActLic.Hidden = true;
 
                         strProductType = ReadEntryFromConfigFile(Constants.CONFIGFILE, "PType:");
+                        Constants.strProdTypeG = strProductType;
                         if (strProductType == "2")
                         {
                             ActLic.Enabled = false;

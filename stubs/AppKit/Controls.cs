@@ -291,8 +291,9 @@ namespace AppKit
         public NSUrl[] Urls { get; private set; } = new NSUrl[0];
         public NSUrl Url => Urls.Length > 0 ? Urls[0] : null;
 
-        /// <summary>Reads the chosen paths from standard input, one a line, up to an empty line.
-        /// An empty first line is Cancel (0); otherwise OK (1).</summary>
+        /// <summary>Reads the chosen paths from standard input, one a line, up to an empty line;
+        /// a path the panel would not offer (a file of another type, a folder where files are
+        /// chosen or the other way round) is left out. No path chosen is Cancel (0), else OK (1).</summary>
         public nint RunModal()
         {
             NSApplication.Print("Open panel: type the " + (CanChooseDirectories ? "folder" : "file") + " paths, one a line, then an empty line");
@@ -300,8 +301,13 @@ namespace AppKit
             string line;
             while (!string.IsNullOrEmpty(line = NSApplication.ReadLine()))
             {
-                if (AllowsMultipleSelection || paths.Count == 0)
-                    paths.Add(new NSUrl(line.Trim()));
+                string path = line.Trim();
+                bool offered = System.IO.Directory.Exists(path) ? CanChooseDirectories
+                    : CanChooseFiles && (AllowedFileTypes == null || Array.IndexOf(AllowedFileTypes, System.IO.Path.GetExtension(path).TrimStart('.').ToLowerInvariant()) >= 0);
+                if (!offered)
+                    NSApplication.Print("Not offered by the panel: " + path);
+                else if (AllowsMultipleSelection || paths.Count == 0)
+                    paths.Add(new NSUrl(path));
             }
             Urls = paths.ToArray();
             return paths.Count > 0 ? 1 : 0;
