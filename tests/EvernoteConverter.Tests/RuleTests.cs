@@ -82,5 +82,27 @@ namespace EvernoteConverter.Tests
                 "Data/Notes/tra/Note-1-Trip plan.html"
             }, app.Written());
         }
+
+        [Fact]
+        public void DemoExportsFiveFilesAndExtractsFiveAttachments()
+        {
+            string folder = Path.Combine(app.Home, "six");
+            Directory.CreateDirectory(folder);
+            for (int i = 1; i <= 6; i++)
+                File.Copy(App.Data("Short.enex"), Path.Combine(folder, "n" + i + ".enex"));
+            string shown = app.Run(new[] { "click Add Folder", folder, "", "click Next", "wait NextButton" }.Concat(app.Export("HTML")).ToArray());
+            Assert.Equal(5, shown.Split(" | 1 | 0 | Complete").Length - 1);
+            Assert.Equal(5, app.Written().Count);
+
+            string resources = string.Concat(Enumerable.Range(1, 7).Select(i =>
+                "<resource><data encoding=\"base64\">" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("file " + i)) +
+                "</data><mime>text/plain</mime><resource-attributes><file-name>f" + i + ".txt</file-name></resource-attributes></resource>"));
+            string many = Path.Combine(app.Home, "Many.enex");
+            File.WriteAllText(many, File.ReadAllText(App.Data("Short.enex")).Replace("</content>", "</content>" + resources));
+            Directory.Delete(app.Output, true);
+            Directory.CreateDirectory(app.Output);
+            app.Run(App.Scan(many).Concat(app.Export("Extract Attachments")).ToArray());
+            Assert.Equal(new[] { "f1.txt", "f2.txt", "f3.txt", "f4.txt", "f5.txt" }, app.Written().Where(f => !f.Contains(".html/")).Select(Path.GetFileName));
+        }
     }
 }
