@@ -146,10 +146,10 @@ namespace Aspose.Words
         internal HtmlNode Body => Html.DocumentNode.SelectSingleNode("//body") ?? Html.DocumentNode;
 
         /// <summary>Adds an image at the end of the body and returns the key it is kept under.</summary>
-        internal string AddImage(byte[] bytes)
+        internal string AddImage(byte[] bytes, string extension)
         {
             string key = "res:" + (Images.Count + 1);
-            Images[key] = new ImageData { Bytes = bytes, Extension = ImageTools.Extension(bytes) };
+            Images[key] = new ImageData { Bytes = bytes, Extension = extension };
             return key;
         }
 
@@ -193,7 +193,9 @@ namespace Aspose.Words
             }
         }
 
-        static bool IsMime(string text)
+        /// <summary>Whether the text is a MIME message (MHT, EML): headers naming its MIME version
+        /// and content type, then a blank line.</summary>
+        internal static bool IsMime(string text)
         {
             int end = text.IndexOf("\n\n", StringComparison.Ordinal);
             int crlf = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);
@@ -230,19 +232,15 @@ namespace Aspose.Words
                         img.Remove();
                         continue;
                     }
-                    if (parts != null && (parts.TryGetValue(src, out bytes) || parts.TryGetValue(resolved, out bytes)))
-                    {
-                    }
-                    else if (Uri.TryCreate(resolved, UriKind.Absolute, out Uri uri) && uri.IsFile && File.Exists(uri.LocalPath))
-                    {
+                    bool inParts = parts != null && (parts.TryGetValue(src, out bytes) || parts.TryGetValue(resolved, out bytes));
+                    if (!inParts && Uri.TryCreate(resolved, UriKind.Absolute, out Uri uri) && uri.IsFile && File.Exists(uri.LocalPath))
                         bytes = File.ReadAllBytes(uri.LocalPath);
-                    }
                 }
                 // An image that cannot be had stays a link to its address.
-                if (bytes == null || ImageTools.Extension(bytes) == null)
+                string extension = bytes == null ? null : ImageTools.Extension(bytes);
+                if (extension == null)
                     continue;
-                string key = AddImage(bytes);
-                img.SetAttributeValue("src", key);
+                img.SetAttributeValue("src", AddImage(bytes, extension));
             }
         }
 
@@ -265,7 +263,8 @@ namespace Aspose.Words
 
         public Shape InsertImage(string fileName)
         {
-            string key = document.AddImage(File.ReadAllBytes(fileName));
+            byte[] bytes = File.ReadAllBytes(fileName);
+            string key = document.AddImage(bytes, ImageTools.Extension(bytes));
             document.Body.AppendChild(HtmlNode.CreateNode("<p><img src=\"" + key + "\"/></p>"));
             return new Shape(document, ShapeType.Image);
         }

@@ -24,8 +24,7 @@ namespace NReco.PdfGenerator
         {
             // wkhtmltopdf reads no MHTML: such a file is handed on as the HTML page it holds.
             string page = null;
-            string content = File.ReadAllText(htmlFilePath);
-            if (content.IndexOf("MIME-Version:", StringComparison.OrdinalIgnoreCase) >= 0 && !content.TrimStart().StartsWith("<", StringComparison.Ordinal))
+            if (Aspose.Words.Document.IsMime(File.ReadAllText(htmlFilePath).TrimStart()))
             {
                 page = Path.Combine(Path.GetTempPath(), "nreco-" + Guid.NewGuid().ToString("N") + ".html");
                 File.WriteAllText(page, Aspose.Words.Writers.RenderHtml(new Aspose.Words.Document(htmlFilePath)));
