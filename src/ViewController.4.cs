@@ -462,6 +462,7 @@ namespace EvernoteConverter
                             #endregion Free Version Limitations
 
                             List<string> lstTags = new List<string>();
+                            lstEvernoteTaskFiles.Clear();
 
                             if (StopFlag)
                             {
@@ -543,8 +544,8 @@ namespace EvernoteConverter
                                             byte[] MsgBytes = System.Text.Encoding.UTF8.GetBytes(strMsg);
 
                                             // Task files are named "task_<n>.xml" in the output
-                                            // folder. n restarts at 1 for each note, so a later
-                                            // note overwrites the earlier files.
+                                            // folder. n restarts at 1 for each note, and the list
+                                            // holds only this note's files.
                                             string strResourceTmpFile = strFolderPath + "/task_" + iTaskNumber + ".xml";
                                             System.IO.File.WriteAllBytes(strResourceTmpFile, MsgBytes);
                                             lstEvernoteTaskFiles.Add(strResourceTmpFile);
@@ -1057,9 +1058,9 @@ namespace EvernoteConverter
                                                 // `"img/x.pdf"` with its quotes, StrImgMD52 skips
                                                 // the 5 chars `"img/` to give "x.pdf", and the link
                                                 // becomes `<a href="img/x.pdf">x.pdf</a>`. With no
-                                                // "hash=" in the note, index 1 throws and the catch
+                                                // "hash=" in the piece, index 1 throws and the catch
                                                 // skips this media element.
-                                                var arrImgMD5Splits = System.Text.RegularExpressions.Regex.Split(strNote, "hash=");
+                                                var arrImgMD5Splits = System.Text.RegularExpressions.Regex.Split(ImgSrc, "hash=");
                                                 if (arrImgMD5Splits.Length > 0)
                                                 {
                                                     string strImgMD5Atr = arrImgMD5Splits[1];

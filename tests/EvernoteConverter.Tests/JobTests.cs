@@ -143,7 +143,13 @@ namespace EvernoteConverter.Tests
             string page = File.ReadAllText(Directory.GetFiles(app.Output, "Note-1-Trip plan.html", SearchOption.AllDirectories)[0]);
             Assert.Contains("<div>Pack the red bag and the map.</div><img src=\"img/photo.png\"", page);
             Assert.Contains("travel", page);
+            Assert.Contains("<a href=\"img/receipt.txt\">receipt.txt</a><embed src=\"img/receipt.txt\"", page);
             Assert.Contains("Task:1", File.ReadAllText(Directory.GetFiles(app.Output, "Note-2-Chores.html", SearchOption.AllDirectories)[0]));
+            string taskPage = File.ReadAllText(Directory.GetFiles(app.Output, "Note-4-Idea 4.html", SearchOption.AllDirectories)[0]);
+            Assert.Contains("<i>Call Bob</i>", taskPage);
+            Assert.DoesNotContain("Buy milk", taskPage);
+            Assert.DoesNotContain("Task:2", taskPage);
+            Assert.DoesNotContain("VC.PEF.099", app.ErrorLog);
             Assert.Contains("Saving Type : HTML", app.SavingLog);
             Assert.Contains("No of Notes Saved: 5", app.SavingLog);
             Assert.Contains("Conversion completed successfully", app.SavingLog);
