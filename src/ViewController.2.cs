@@ -99,6 +99,7 @@ namespace EvernoteConverter
                     // this throws and the run ends through the error handler at the bottom.
                     String currentDatePstStr = currentDatePst.GetDateTimeFormats()[15];
                     string destLoc = strDestFilePath;
+                    PersonalStorage pst = null;
                     FolderInfo pstFinal = null;
                     FolderInfo pstFinalRef = null;
                     if (iExportType == 0)
@@ -126,7 +127,7 @@ namespace EvernoteConverter
                             // Unicode PST. If the store cannot be created, the whole run ends
                             // through the error callback, because every later file is written into
                             // it.
-                            PersonalStorage pst = PersonalStorage.Create(destLocFinLoc, FileFormatVersion.Unicode);
+                            pst = PersonalStorage.Create(destLocFinLoc, FileFormatVersion.Unicode);
                             pstFinal = pst.RootFolder;
                             pstFinalRef = pstFinal;
                             pst.Store.ChangeDisplayName("TalsaTix_" + currentDatePstStr);
@@ -548,7 +549,7 @@ namespace EvernoteConverter
                                                 doc2.Save(OutFileNameExt, SaveFormat.Rtf);
                                                 if ((File.Exists(OutFileNameExt)))
                                                 {
-                                                    StreamReader sr = new StreamReader(OutFileNameExt, Encoding.UTF8);
+                                                    using StreamReader sr = new StreamReader(OutFileNameExt, Encoding.UTF8);
                                                     // Sample.msg is a relative path, resolved against
                                                     // the process's current directory. If Load throws,
                                                     // the catch after the loop ends processing of all
@@ -843,7 +844,7 @@ namespace EvernoteConverter
                                                 doc2.Save(OutFileNameExt, SaveFormat.Rtf);
                                                 if ((File.Exists(OutFileNameExt)))
                                                 {
-                                                    StreamReader sr = new StreamReader(OutFileNameExt, Encoding.UTF8);
+                                                    using StreamReader sr = new StreamReader(OutFileNameExt, Encoding.UTF8);
                                                     MapiMessage message = MapiMessage.Load("Sample.msg");
                                                     message.BodyRtf = sr.ReadToEnd();
                                                     message.Subject = fileNameReal;
@@ -958,15 +959,14 @@ namespace EvernoteConverter
                                         }
                                     }
                                 }
-                                // EML output. Here input type 2 is also loaded as a mail file,
-                                // because the test is "> 1" rather than "> 2" as in the PST and
-                                // MSG branches. Only type 1 input takes the per-resource HTML
-                                // path.
+                                // EML output. As in the PST and MSG branches, only mail files
+                                // (type above 2) are loaded as mail; the others take the
+                                // per-resource HTML path.
                                 if (iExportType == 2)
                                 {
                                     Int32 valConFiles = 0;
                                     Int32 valConAttFiles = 0;
-                                    if (inputListType[iFileCount] > 1)
+                                    if (inputListType[iFileCount] > 2)
                                     {
                                         try
                                         {
@@ -1107,7 +1107,7 @@ namespace EvernoteConverter
                                                 doc2.Save(OutFileNameExt, SaveFormat.Rtf);
                                                 if ((File.Exists(OutFileNameExt)))
                                                 {
-                                                    StreamReader sr = new StreamReader(OutFileNameExt, Encoding.UTF8);
+                                                    using StreamReader sr = new StreamReader(OutFileNameExt, Encoding.UTF8);
                                                     MapiMessage message = MapiMessage.Load("Sample.msg");
                                                     message.BodyRtf = sr.ReadToEnd();
                                                     message.Subject = fileNameReal;
@@ -1597,8 +1597,8 @@ namespace EvernoteConverter
                                                     converterProperties.SetBaseUri(OutFilePath);
                                                     converterProperties.SetContinuousContainerEnabled(true);
                                                     converterProperties.SetCreateAcroForm(true);
-                                                    FileStream fileStreamIn = new FileStream(file2, FileMode.Open, FileAccess.Read);
-                                                    FileStream fileStreamOut = new FileStream(pdfFileName, FileMode.CreateNew, FileAccess.Write);
+                                                    using FileStream fileStreamIn = new FileStream(file2, FileMode.Open, FileAccess.Read);
+                                                    using FileStream fileStreamOut = new FileStream(pdfFileName, FileMode.CreateNew, FileAccess.Write);
                                                     iText.Kernel.Pdf.WriterProperties writerProperties = new iText.Kernel.Pdf.WriterProperties();
                                                     // PDF 2.0 with A4 as the default page size. Smart
                                                     // mode lets identical resources be shared between
@@ -1640,7 +1640,11 @@ namespace EvernoteConverter
                                                         }
                                                         doc2.Save(pdfFileName, SaveFormat.Pdf);
                                                     }
-                                                    catch {}
+                                                    catch (Exception eErr3)
+                                                    {
+                                                        String errAsString3 = string.Format("{0} exception caught", eErr3);
+                                                        Log.WriteErrorLog(" " + errAsString3 + " in VC.Thread104003");
+                                                    }
                                                 }
                                             }
                                             // Attachments are embedded only into a PDF that
@@ -1655,7 +1659,7 @@ namespace EvernoteConverter
                                                     {
                                                         // The PDF is reopened with Aspose.Pdf only when an
                                                         // attachment folder exists for this resource.
-                                                        Aspose.Pdf.Document docPdf = new Aspose.Pdf.Document(pdfFileName);
+                                                        using Aspose.Pdf.Document docPdf = new Aspose.Pdf.Document(pdfFileName);
                                                         foreach (string imgss in Directory.EnumerateFiles(locAttPath, "*.*", SearchOption.AllDirectories))
                                                         {
                                                             // Files whose full path contains "Temp"
@@ -1666,7 +1670,7 @@ namespace EvernoteConverter
                                                                 byte[] value1 = File.ReadAllBytes(imgss);
                                                                 // The full file path serves as both the embedded
                                                                 // file's name and its description.
-                                                                FileSpecification fileSpecification1 = new FileSpecification(new FileStream(imgss, FileMode.Open, FileAccess.Read), imgss, imgss);
+                                                                FileSpecification fileSpecification1 = new FileSpecification(new MemoryStream(value1), imgss, imgss);
                                                                 docPdf.EmbeddedFiles.Add(fileSpecification1);
                                                                 fileSpecification1.Params = new FileParams(fileSpecification1);
                                                                 valConAttFiles++;
@@ -3942,6 +3946,8 @@ namespace EvernoteConverter
                         }
 
                     }
+                    // The PST store is written out when it is disposed.
+                    pst?.Dispose();
                     // Runs after both a normal finish and a stop.
                     BeginInvokeOnMainThread(() =>
                     {
@@ -3978,10 +3984,10 @@ namespace EvernoteConverter
             }
             catch (Exception eErr)
             {
-                // This last handler reports a normal completion to the UI.
+                // An error before the file loop ends the run through the error callback too.
                 BeginInvokeOnMainThread(() =>
                 {
-                    OnExportComplete();
+                    OnExportCompleteInCaseOfError();
                 });
                 String errAsString = string.Format("{0} exception caught", eErr);
                 Log.WriteErrorLog(" " + errAsString + " in VC.Thread75");

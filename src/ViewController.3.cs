@@ -81,7 +81,9 @@ namespace EvernoteConverter
 			try
 			{
 				PdfDocument document = new PdfDocument();
-				FileStream fileStreamActual = new FileStream(strActualPDFName, FileMode.Open, FileAccess.Read);
+				// Each merged stream stays open until the merged document is saved below: this one
+				// to the end of the block, the attachments' until the document's Close.
+				using FileStream fileStreamActual = new FileStream(strActualPDFName, FileMode.Open, FileAccess.Read);
 				// Merged before the loop, so the note's own pages come first.
 				PdfDocumentBase.Merge(document, fileStreamActual);
 				foreach (var file in Directory.EnumerateFiles(strAttPath, "*.*", SearchOption.AllDirectories))
@@ -95,13 +97,14 @@ namespace EvernoteConverter
 							try
 							{
 								//Convert word document to PDF.
-								DocIORenderer docIORenderer = new DocIORenderer();
-								FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
-								WordDocument doc = new WordDocument(fileStreamWord, Syncfusion.DocIO.FormatType.Word2013);
+								using DocIORenderer docIORenderer = new DocIORenderer();
+								using FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
+								using WordDocument doc = new WordDocument(fileStreamWord, Syncfusion.DocIO.FormatType.Word2013);
 								PdfDocument pdfDocument = docIORenderer.ConvertToPDF(doc);
 								// CreateNew throws if a file with this name already exists, which
-								// sends the attachment to the Aspose fallback.
-								FileStream fileStream = new FileStream(file + ".pdf", FileMode.CreateNew, FileAccess.Write);
+								// sends the attachment to the Aspose fallback. What is open here is
+								// released before the fallback runs.
+								using FileStream fileStream = new FileStream(file + ".pdf", FileMode.CreateNew, FileAccess.Write);
 								pdfDocument.Save(fileStream);
 								//Close the instance of document objects
 								pdfDocument.Close();
@@ -113,6 +116,7 @@ namespace EvernoteConverter
 								// the merge sees the finished file.
 								FileStream fileStream1 = new FileStream(file + ".pdf", FileMode.Open, FileAccess.Read);
 								PdfDocumentBase.Merge(document, fileStream1);
+								document.DisposeOnClose(fileStream1);
 								// A source attachment is deleted only after its pages are merged.
 								// On any earlier failure it stays on disk.
 								File.Delete(file);
@@ -137,13 +141,14 @@ namespace EvernoteConverter
 									Log.WriteErrorLog(" " + error + " in VC.TPR7901");
 									//Load the Word document
 									Aspose.Words.Loading.LoadOptions lo = new Aspose.Words.Loading.LoadOptions();
-									FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
+									using FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
 									Aspose.Words.Document doc = new Aspose.Words.Document(fileStreamWord, lo);
 
 									//Convert the Word document to PDF
 									doc.Save(file + ".pdf", Aspose.Words.SaveFormat.Pdf);
 									FileStream fileStream1 = new FileStream(file + ".pdf", FileMode.Open, FileAccess.Read);
 									PdfDocumentBase.Merge(document, fileStream1);
+									document.DisposeOnClose(fileStream1);
 									File.Delete(file);
 									try
 									{
@@ -167,7 +172,7 @@ namespace EvernoteConverter
 							try
 							{
 								XlsIORenderer xlsIORenderer = new XlsIORenderer();
-								FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
+								using FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
 								PdfDocument pdfDocument = xlsIORenderer.ConvertToPDF(fileStreamWord);
 								FileStream fileStream = new FileStream(file + ".pdf", FileMode.CreateNew, FileAccess.Write);
 								pdfDocument.Save(fileStream);
@@ -179,6 +184,7 @@ namespace EvernoteConverter
 
 								FileStream fileStream1 = new FileStream(file + ".pdf", FileMode.Open, FileAccess.Read);
 								PdfDocumentBase.Merge(document, fileStream1);
+								document.DisposeOnClose(fileStream1);
 								File.Delete(file);
 								try
 								{
@@ -202,7 +208,7 @@ namespace EvernoteConverter
 							{
 								//Load the text document
 								Aspose.Words.Loading.LoadOptions lo = new Aspose.Words.Loading.LoadOptions();
-								FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
+								using FileStream fileStreamWord = new FileStream(file, FileMode.Open, FileAccess.Read);
 								Aspose.Words.Document doc = new Aspose.Words.Document(fileStreamWord, lo);
 
 								//Convert the text document to PDF
@@ -210,6 +216,7 @@ namespace EvernoteConverter
 
 								FileStream fileStream1 = new FileStream(file + ".pdf", FileMode.Open, FileAccess.Read);
 								PdfDocumentBase.Merge(document, fileStream1);
+								document.DisposeOnClose(fileStream1);
 								File.Delete(file);
 								try
 								{
@@ -255,6 +262,7 @@ namespace EvernoteConverter
 								// the outer catch, and the HTML file is kept.
 								FileStream fileStream1 = new FileStream(file + ".pdf", FileMode.Open, FileAccess.Read);
 								PdfDocumentBase.Merge(document, fileStream1);
+								document.DisposeOnClose(fileStream1);
 								File.Delete(file);
 								try
 								{
@@ -299,6 +307,7 @@ namespace EvernoteConverter
 								// the outer catch, and the image is kept.
 								FileStream fileStream1 = new FileStream(file + ".pdf", FileMode.Open, FileAccess.Read);
 								PdfDocumentBase.Merge(document, fileStream1);
+								document.DisposeOnClose(fileStream1);
 								File.Delete(file);
 								try
 								{
@@ -323,6 +332,7 @@ namespace EvernoteConverter
 								// PDF attachments are merged directly, with no intermediate file.
 								FileStream fileStream1 = new FileStream(file, FileMode.Open, FileAccess.Read);
 								PdfDocumentBase.Merge(document, fileStream1);
+								document.DisposeOnClose(fileStream1);
 								File.Delete(file);
 							}
 							catch (Exception ex)
@@ -338,7 +348,7 @@ namespace EvernoteConverter
 				{
 					File.Delete(strActPdfName1);
 				}
-				FileStream fileStreamMerged = new FileStream(strActPdfName1, FileMode.CreateNew, FileAccess.Write);
+				using FileStream fileStreamMerged = new FileStream(strActPdfName1, FileMode.CreateNew, FileAccess.Write);
 				document.Save(fileStreamMerged);
 				document.Close();
 				fileStreamMerged.Close();

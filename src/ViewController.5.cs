@@ -576,7 +576,7 @@ namespace EvernoteConverter
                     // Leaving the second page resets its stop flag and empties its node tree, so
                     // nothing from this pass carries into the next.
                     Tab2StopFlag = 0;
-                    nodeTree.NodeList.Clear();
+                    lock (nodeTree) nodeTree.NodeList.Clear();
                     Tab2OutlineView.ReloadData();
                     return;
                 }

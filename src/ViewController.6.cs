@@ -121,12 +121,13 @@ namespace EvernoteConverter
                     }
 
                     // Product type "1" always uses the fixed sender address, whatever the settings
-                    // box holds. PopupExportTypeClick disables those controls for the same case.
+                    // box holds. PopupExportTypeClick disables those controls for the same case,
+                    // and for the formats that send no mail, whose box is then not read.
                     if (strProductType == "1")
                     {
                         strEmail = "noreply@mailsender.example";
                     }
-                    else if (SettingsCheck.State == NSCellStateValue.On)
+                    else if (SettingsCheck.Enabled && SettingsCheck.State == NSCellStateValue.On)
                     {
                         if (SettingsText.StringValue.Length > 0)
                         {

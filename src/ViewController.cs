@@ -173,7 +173,7 @@ namespace EvernoteConverter
             {
                 // Everything the previous scan filled is cleared, so a rescan does not keep
                 // earlier nodes, counts or roots.
-                nodeTree.NodeList.Clear();
+                lock (nodeTree) nodeTree.NodeList.Clear();
                 nodeTree.State = (NSCellStateValue)NSCellState.On;
                 inputOSTFilesList.Clear();
                 inputOLMFilesRootList.Clear();
@@ -218,7 +218,7 @@ namespace EvernoteConverter
 
                         folder.Parent = nodeTree;
                         folder.State = (NSCellStateValue)NSCellState.On;
-                        nodeTree.NodeList.Add(folder);
+                        lock (nodeTree) nodeTree.NodeList.Add(folder);
                         ParentIndex = Index;
                         Index++;
 
@@ -243,12 +243,11 @@ namespace EvernoteConverter
                                 if (Tab2StopFlag == 1)
                                     break;
 
-                                // This filter is case-insensitive and looks at the whole path, not
-                                // only the extension.
-                                int index1 = file.LastIndexOf(".enex", StringComparison.CurrentCultureIgnoreCase);
-                                int index2 = file.LastIndexOf(".html", StringComparison.CurrentCultureIgnoreCase);
-                                int index3 = file.LastIndexOf(".mht", StringComparison.CurrentCultureIgnoreCase);
-                                int index4 = file.LastIndexOf(".mhtml", StringComparison.CurrentCultureIgnoreCase);
+                                // This filter is case-insensitive and looks at the extension only.
+                                int index1 = Path.GetExtension(file).LastIndexOf(".enex", StringComparison.CurrentCultureIgnoreCase);
+                                int index2 = Path.GetExtension(file).LastIndexOf(".html", StringComparison.CurrentCultureIgnoreCase);
+                                int index3 = Path.GetExtension(file).LastIndexOf(".mht", StringComparison.CurrentCultureIgnoreCase);
+                                int index4 = Path.GetExtension(file).LastIndexOf(".mhtml", StringComparison.CurrentCultureIgnoreCase);
 
                                 if ((index1 == -1) && (index2 == -1) && (index3 == -1) && (index4 == -1))
                                     continue;
@@ -259,12 +258,12 @@ namespace EvernoteConverter
                                 if (f.Length <= 0)
                                     continue;
 
-                                Node lnode = nodeTree;
+                                Node lnode = folder;
                                 int foundLevel = 0;
-                                // FindNode starts at the tree root and walks the file's relative
-                                // directories one level at a time. On return, foundLevel holds how
-                                // many of those levels already exist, and lnode is the deepest
-                                // match. When it returns 0, lnode may have been set to null, so
+                                // FindNode starts at the scanned folder's node and walks the file's
+                                // relative directories one level at a time. On return, foundLevel
+                                // holds how many of those levels already exist, and lnode is the
+                                // deepest match. When it returns 0, lnode may have been set to null, so
                                 // only the found == 1 branch reads it.
                                 int found = FindNode(ref lnode, root, file, ref foundLevel);
 
@@ -279,7 +278,7 @@ namespace EvernoteConverter
 
                                 if (found == 1)
                                 {
-                                    ParentIndex = tParentIndex;
+                                    ParentIndex = lnode.Index;
                                     parentNode = lnode;
 
                                     // This creates only the levels below the deepest existing one
@@ -301,7 +300,7 @@ namespace EvernoteConverter
 
                                         prevNode.State = (NSCellStateValue)NSCellState.On;
                                         prevNode.Parent = parentNode;
-                                        parentNode.NodeList.Add(prevNode);
+                                        lock (nodeTree) parentNode.NodeList.Add(prevNode);
                                         ParentIndex = Index;
                                         Index++;
                                         parentNode = prevNode;
@@ -333,7 +332,7 @@ namespace EvernoteConverter
                                         }
                                         prevNode.State = (NSCellStateValue)NSCellState.On;
                                         prevNode.Parent = parentNode;
-                                        parentNode.NodeList.Add(prevNode);
+                                        lock (nodeTree) parentNode.NodeList.Add(prevNode);
                                         ParentIndex = Index;
                                         Index++;
                                         parentNode = prevNode;
@@ -364,18 +363,17 @@ namespace EvernoteConverter
                                 if (index != -1)
                                 {
                                     allFolderPath = file.Substring(0, index);
-                                    // If obj does not occur in the directory, LastIndexOf gives -1
-                                    // and Substring throws. The catch below then logs it and skips
-                                    // only this file.
-                                    index = allFolderPath.LastIndexOf(obj);
+                                    // The file's directory starts with rootDir, so obj starts where
+                                    // it does in rootDir, whatever the subfolders are named.
+                                    index = rootDir.Length - obj.Length;
                                     allFolderPath = allFolderPath.Substring(index);
                                 }
                                 FileInfo fi = new FileInfo(file);
                                 int fileformat = 1;
 
-                                // fileformat codes: 1 for ENEX, 2 for HTML, 3 for MHT and MHTML.
-                                // Any extension not matched exactly keeps the default of 1.
-                                switch (fi.Extension)
+                                // fileformat codes: 1 for ENEX, 2 for HTML, 3 for MHT and MHTML,
+                                // whatever the extension's case.
+                                switch (fi.Extension.ToLower())
                                 {
                                     case (".enex"):
                                         {
@@ -411,7 +409,7 @@ namespace EvernoteConverter
                                 iTotFilesSelected++;
                                 n.State = (NSCellStateValue)NSCellState.On;
                                 n.Parent = parentNode;
-                                parentNode.NodeList.Add(n);
+                                lock (nodeTree) parentNode.NodeList.Add(n);
 
                                 // Reloading is queued after every file, so the outline grows while
                                 // the scan runs.
@@ -440,8 +438,7 @@ namespace EvernoteConverter
 
                         FileInfo f = new FileInfo(s);
 
-                        // The extension is lower-cased for this check only. The switch below
-                        // compares it as written.
+                        // The extension is lower-cased for this check and the switch below.
                         var strFileFormat = f.Extension.ToLower();
                         if ((strFileFormat != ".enex") && (strFileFormat != ".html")
                             && (strFileFormat != ".mht") && (strFileFormat != ".mhtml"))
@@ -469,7 +466,7 @@ namespace EvernoteConverter
 
                         int fileformat = 1;
 
-                        switch (f.Extension)
+                        switch (strFileFormat)
                         {
                             case (".enex"):
                                 {
@@ -505,7 +502,7 @@ namespace EvernoteConverter
                         }
                         n.State = (NSCellStateValue)NSCellState.On;
                         n.Parent = nodeTree;
-                        nodeTree.NodeList.Add(n);
+                        lock (nodeTree) nodeTree.NodeList.Add(n);
 
                         // Only single files are recorded in TotFolderCountList and
                         // inputListFinRoot here. Files found inside folders get tree nodes only.
@@ -652,13 +649,17 @@ namespace EvernoteConverter
         {
             try
             {
-                Tab2OutlineView.ReloadData();
-                Tab2OutlineView.ExpandItem(nodeTree, false);
-                if (nodeTree.HasChildren)
+                // The scan adds nodes off the main thread under the same lock.
+                lock (nodeTree)
                 {
-                    foreach (Node n in nodeTree.leaf)
+                    Tab2OutlineView.ReloadData();
+                    Tab2OutlineView.ExpandItem(nodeTree, false);
+                    if (nodeTree.HasChildren)
                     {
-                        Tab2OutlineView.ExpandItem(n, false);
+                        foreach (Node n in nodeTree.leaf)
+                        {
+                            Tab2OutlineView.ExpandItem(n, false);
+                        }
                     }
                 }
             }

@@ -1,5 +1,5 @@
 // Stand-in for Aspose.Email, which is not served here: only the types and members that the
-// program calls. EML, MHT and HTML files are read and EML written through MimeKit; MSG files are
+// program calls. EML and MHT files are read and EML written through MimeKit; MSG files are
 // read through MsgReader and written through MsgKit. The PST store is in Pst.cs.
 using System;
 using System.Collections.Generic;
@@ -62,21 +62,13 @@ namespace Aspose.Email
         internal string BodyRtf { get; set; }
         internal List<Attachment> Attachments { get; } = new List<Attachment>();
 
-        /// <summary>Reads an MSG (MsgReader), an EML or MHT (MimeKit) or an HTML file.</summary>
+        /// <summary>Reads an MSG (MsgReader); any other file is read as EML or MHT (MimeKit).</summary>
         public static MailMessage Load(string fileName)
         {
             byte[] bytes = File.ReadAllBytes(fileName);
             if (Mapi.MapiMessage.IsMsg(bytes))
                 return Mapi.MapiMessage.Load(fileName).ToMailMessage();
             var message = new MailMessage();
-            string text = Encoding.UTF8.GetString(bytes);
-            if (text.TrimStart().StartsWith("<", StringComparison.Ordinal))
-            {
-                message.HtmlBody = text;
-                message.Subject = System.Net.WebUtility.HtmlDecode(Regex.Match(text, "<title[^>]*>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups[1].Value).Trim();
-                message.Body = Mapi.MapiMessage.HtmlToText(text);
-                return message;
-            }
             MimeKit.MimeMessage mime = MimeKit.MimeMessage.Load(new MemoryStream(bytes));
             message.Subject = mime.Subject ?? "";
             message.Date = mime.Date.LocalDateTime;

@@ -1,7 +1,8 @@
 // Stand-in for Aspose.Email's PST store: no served package writes Outlook's PST format, so this is
 // NOT Outlook's format. The store is one file at the .pst path: a zip archive in which each folder
 // is a directory entry ("Inbox/Sub/") and each message an MSG file in it ("Inbox/Sub/1.msg",
-// written by MsgKit); "store.txt" holds the display name. Every call writes through to the file.
+// written by MsgKit); "store.txt" holds the display name. The archive stays open while the store
+// is, and is written out when the store is disposed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,31 +14,25 @@ namespace Aspose.Email.Storage.Pst
 {
     public enum FileFormatVersion { Unicode }
 
-    public class PersonalStorage
+    public class PersonalStorage : IDisposable
     {
+        readonly ZipArchive zip;
+
         PersonalStorage(string path)
         {
-            FilePath = path;
+            zip = new ZipArchive(new FileStream(path, FileMode.CreateNew), ZipArchiveMode.Update);
             RootFolder = new FolderInfo(this, "");
             Store = new MessageStore(this);
         }
 
-        internal string FilePath { get; }
-
         public FolderInfo RootFolder { get; }
         public MessageStore Store { get; }
 
-        public static PersonalStorage Create(string path, FileFormatVersion version)
-        {
-            using (ZipFile.Open(path, ZipArchiveMode.Create)) { }
-            return new PersonalStorage(path);
-        }
+        public static PersonalStorage Create(string path, FileFormatVersion version) => new PersonalStorage(path);
 
-        internal void Update(Action<ZipArchive> change)
-        {
-            using (ZipArchive zip = ZipFile.Open(FilePath, ZipArchiveMode.Update))
-                change(zip);
-        }
+        internal void Update(Action<ZipArchive> change) => change(zip);
+
+        public void Dispose() => zip.Dispose();
     }
 
     public class MessageStore

@@ -11,7 +11,7 @@ using PdfSharpCore.Pdf.IO;
 
 namespace Aspose.Pdf
 {
-    public class Document
+    public class Document : IDisposable
     {
         readonly PdfSharpCore.Pdf.PdfDocument document;
 
@@ -27,6 +27,8 @@ namespace Aspose.Pdf
             Attachments.Write(document, EmbeddedFiles.Select(f => (f.Name, f.Description, f.Data, f.Params != null)));
             document.Save(fileName);
         }
+
+        public void Dispose() => document.Dispose();
     }
 
     /// <summary>The files embedded in a PDF's /EmbeddedFiles name tree.</summary>

@@ -39,7 +39,15 @@ namespace Syncfusion.Pdf
             Inner.Save(stream, false);
         }
 
-        public void Close() => Inner.Dispose();
+        readonly List<IDisposable> disposeOnClose = new List<IDisposable>();
+
+        public void DisposeOnClose(IDisposable obj) => disposeOnClose.Add(obj);
+
+        public void Close()
+        {
+            Inner.Dispose();
+            disposeOnClose.ForEach(obj => obj.Dispose());
+        }
     }
 
     public class PdfDocument : PdfDocumentBase

@@ -64,7 +64,7 @@ namespace EvernoteConverter.Tests
             Assert.Equal("Receipt number 4711\n", note.Attachments.OfType<MimeKit.TextPart>().Single().Text);
             MimeKit.MimeMessage page = MimeKit.MimeMessage.Load(Path.Combine(Folder, "Data/Page/Page.eml"));
             Assert.Equal("Page.html", page.Subject);
-            Assert.Contains("A saved web page.", page.HtmlBody);
+            Assert.Equal("Page\nA saved web page.\n", page.TextBody);
             Assert.Contains("Blue square below.", MimeKit.MimeMessage.Load(Path.Combine(Folder, "Data/Saved/Saved.eml")).HtmlBody);
         }
 
@@ -99,7 +99,7 @@ namespace EvernoteConverter.Tests
         [Fact]
         public void ARefusedSenderAddressFallsBackToTheFixedOne()
         {
-            app.Run(App.Scan(App.Data("Page.html")).Concat(new[] { "click Next" }).ToArray());
+            app.Run(App.Scan(App.Data("Saved.mht")).Concat(new[] { "click Next" }).ToArray());
             ViewController vc = app.Main;
             vc.iExportType = 2;
             vc.strEmail = "not an address";
@@ -107,8 +107,8 @@ namespace EvernoteConverter.Tests
             typeof(ViewController).GetMethod("bkThreadTab4Next_DoWork", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(vc, new object[] { null, null });
 
-            MimeKit.MimeMessage page = MimeKit.MimeMessage.Load(Path.Combine(app.Output, "Data/Page/Page.eml"));
-            Assert.Equal("noreply@talsatix.example", page.From.Mailboxes.Single().Address);
+            MimeKit.MimeMessage saved = MimeKit.MimeMessage.Load(Path.Combine(app.Output, "Data/Saved/Saved.eml"));
+            Assert.Equal("noreply@talsatix.example", saved.From.Mailboxes.Single().Address);
             Assert.Contains("in VC.Thread1701", app.ErrorLog);
         }
     }

@@ -35,6 +35,19 @@ namespace EvernoteConverter.Tests
             Assert.Equal(new[] { 1, 2 }, work.NodeList.Where(n => n.itemFlag == 2).Select(n => n.FileIndex).OrderBy(i => i));
             Assert.Equal("notes/Work/Old", old.NodeList[0].RootName);
 
+            // A second folder with its own Work, and upper-case extensions, in a folder and alone.
+            string more = Path.Combine(app.Home, "more");
+            Directory.CreateDirectory(Path.Combine(more, "Work"));
+            File.Copy(App.Data("Page.html"), Path.Combine(more, "Work", "D.HTML"));
+            File.Copy(App.Data("Saved.mht"), Path.Combine(app.Home, "E.MHT"));
+            vc.inputList.Add(more + "_D");
+            vc.inputList.Add(Path.Combine(app.Home, "E.MHT"));
+            Assert.Equal(0, vc.FillDataforTab2());
+            Assert.Equal(3, vc.nodeTree.NodeList[0].NodeList.Single().NodeList.Count);
+            Node d = Assert.Single(Assert.Single(vc.nodeTree.NodeList[1].NodeList).NodeList);
+            Assert.Equal(2, d.FileIndex);
+            Assert.Equal(3, vc.nodeTree.NodeList[2].FileIndex);
+
             vc.inputList.Clear();
             vc.inputList.Add(Path.Combine(folder, "empty.enex"));
             Assert.Equal(2, vc.FillDataforTab2());
