@@ -244,10 +244,11 @@ namespace EvernoteConverter
                                     break;
 
                                 // This filter is case-insensitive and looks at the extension only.
-                                int index1 = Path.GetExtension(file).LastIndexOf(".enex", StringComparison.CurrentCultureIgnoreCase);
-                                int index2 = Path.GetExtension(file).LastIndexOf(".html", StringComparison.CurrentCultureIgnoreCase);
-                                int index3 = Path.GetExtension(file).LastIndexOf(".mht", StringComparison.CurrentCultureIgnoreCase);
-                                int index4 = Path.GetExtension(file).LastIndexOf(".mhtml", StringComparison.CurrentCultureIgnoreCase);
+                                string fileExt = Path.GetExtension(file);
+                                int index1 = fileExt.LastIndexOf(".enex", StringComparison.CurrentCultureIgnoreCase);
+                                int index2 = fileExt.LastIndexOf(".html", StringComparison.CurrentCultureIgnoreCase);
+                                int index3 = fileExt.LastIndexOf(".mht", StringComparison.CurrentCultureIgnoreCase);
+                                int index4 = fileExt.LastIndexOf(".mhtml", StringComparison.CurrentCultureIgnoreCase);
 
                                 if ((index1 == -1) && (index2 == -1) && (index3 == -1) && (index4 == -1))
                                     continue;
